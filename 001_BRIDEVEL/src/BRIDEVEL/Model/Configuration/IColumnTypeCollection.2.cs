@@ -1,0 +1,8 @@
+namespace BRIDEVEL.Model.Configuration
+{
+	public interface IColumnTypeCollection
+	{
+        ColumnType this[string type] { get; set; }
+        ColumnType this[int index] { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRIDEVEL.Model.Configuration
+{
+	public interface IColumnTypeCollection
+	{
+		ColumnType this[string type] { get; }
+	}
+}
