@@ -2,6 +2,7 @@ namespace BRIDEVEL.Model.Configuration
 {
 	public interface IColumnTypeCollection
 	{
-		ColumnType this[string type] { get; }
+        ColumnType this[string type] { get; set; }
+        ColumnType this[int index] { get; set; }
 	}
 }

@@ -1,8 +1,0 @@
-namespace BRIDEVEL.Model.Configuration
-{
-	public interface IColumnTypeCollection
-	{
-        ColumnType this[string type] { get; set; }
-        ColumnType this[int index] { get; set; }
-	}
-}
