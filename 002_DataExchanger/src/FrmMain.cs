@@ -625,19 +625,26 @@ namespace DataExchanger
 		#endregion
 
 		#region 事件处理函数
+		/// <summary>
+		/// The copy raises its events on the worker thread; each handler runs itself again on the
+		/// window's thread, since the controls may only be touched there.
+		/// </summary>
 		private void ex_OnStart(object sender, System.EventArgs e)
 		{
+			if (InvokeRequired) { Invoke(new EventHandler(ex_OnStart), sender, e); return; }
 			this.btnStop.Enabled = true;
 			this.btnBound.Enabled = false;
 		}
 
 		private void ex_OnInserted(object sender, ExchangeEventArgs e)
 		{
+			if (InvokeRequired) { Invoke(new ExchangeEventHandler(ex_OnInserted), sender, e); return; }
 			statNum.Text = e.Num.ToString();
 		}
 
 		private void ex_OnStop(object sender, System.EventArgs e)
 		{
+			if (InvokeRequired) { Invoke(new EventHandler(ex_OnStop), sender, e); return; }
 			timLog.Enabled = false;
 			this.btnStop.Enabled = false;
 			this.btnBound.Enabled = true;
