@@ -20,7 +20,7 @@ CREATE TEMP VIEW obj AS
   SELECT upper(name) AS object_name, 'TABLE' AS object_type, 'VALID' AS status FROM stub_tables
   UNION ALL SELECT name, 'PROCEDURE', status FROM main.stub_procedure;
 CREATE TEMP VIEW col AS
-  SELECT upper(tname) AS tname, cid + 1 AS colno, upper(cname) AS cname, upper(base) AS coltype,
+  SELECT upper(tname) AS tname, upper(cname) AS cname, upper(base) AS coltype,
     coalesce(size, CASE base WHEN 'date' THEN 7 WHEN 'clob' THEN 4000 WHEN 'blob' THEN 4000 ELSE 22 END) AS width,
     CASE ""notnull"" WHEN 1 THEN 'NOT NULL' ELSE 'NULL' END AS nulls
   FROM stub_columns;
@@ -175,7 +175,7 @@ CREATE TEMP VIEW user_ind_columns AS
 	}
 
 	/// <summary>
-	/// to_date(text, format): the text read by the Oracle date format (yyyy, mm, dd, hh24, mi, ss…),
+	/// to_date(text, format): the text read by the Oracle date format (yyyy, mm, dd, hh24, mi, ss),
 	/// given back as "yyyy-MM-dd HH:mm:ss", the form a DATE column is read back from.
 	/// </summary>
 	[SqliteFunction(Name = "to_date", Arguments = 2, FuncType = FunctionType.Scalar)]
@@ -183,15 +183,14 @@ CREATE TEMP VIEW user_ind_columns AS
 	{
 		private static readonly Dictionary<string, string> Formats = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
 		{
-			{ "yyyy", "yyyy" }, { "yy", "yy" }, { "mon", "MMM" }, { "mm", "MM" }, { "dd", "dd" },
-			{ "hh24", "HH" }, { "hh12", "hh" }, { "hh", "hh" }, { "mi", "mm" }, { "ss", "ss" }, { "am", "tt" }, { "pm", "tt" },
+			{ "yyyy", "yyyy" }, { "mm", "MM" }, { "dd", "dd" }, { "hh24", "HH" }, { "mi", "mm" }, { "ss", "ss" },
 		};
 
 		public override object Invoke(object[] args)
 		{
 			if (args[0] == null || args[0] is DBNull)
 				return DBNull.Value;
-			string format = Regex.Replace(Convert.ToString(args[1], CultureInfo.InvariantCulture), "yyyy|yy|mon|mm|dd|hh24|hh12|hh|mi|ss|am|pm",
+			string format = Regex.Replace(Convert.ToString(args[1], CultureInfo.InvariantCulture), "yyyy|mm|dd|hh24|mi|ss",
 				token => Formats[token.Value], RegexOptions.IgnoreCase);
 			return DateTime.ParseExact(Convert.ToString(args[0], CultureInfo.InvariantCulture), format, CultureInfo.InvariantCulture)
 				.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);

@@ -33,7 +33,7 @@ CREATE TEMP VIEW systypes AS SELECT DISTINCT xtype AS name, xtype FROM syscolumn
 CREATE TEMP VIEW sysindexes AS
   SELECT DISTINCT tname COLLATE NOCASE AS id, seq + 2 AS indid, iname COLLATE NOCASE AS name FROM stub_index_columns;
 CREATE TEMP VIEW sysindexkeys AS
-  SELECT tname COLLATE NOCASE AS id, seq + 2 AS indid, cid + 1 AS colid, seqno + 1 AS keyno FROM stub_index_columns;
+  SELECT tname COLLATE NOCASE AS id, seq + 2 AS indid, cid + 1 AS colid FROM stub_index_columns;
 ";
 
 		private static readonly Regex Top = new Regex(@"^\s*select\s+top\s+(\d+)\s+(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
