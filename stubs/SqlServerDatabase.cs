@@ -1,8 +1,8 @@
 // Stand-in for a SQL Server server, which can't be had here: a SQLite file with SQL Server's catalog
 // (sysobjects, syscolumns, systypes, sysindexes, sysindexkeys) whose names compare without case, as
 // SQL Server's default collation does, and with the T-SQL that SQLite lacks rewritten: select top N,
-// if(exists(...)) select 1; else select 0;, CREATE CLUSTERED INDEX. Like SQL Server, it turns text
-// inserted into a datetime column into a date.
+// if(exists(...)) select 1; else select 0;, CREATE CLUSTERED INDEX, 0x binary literals. Like SQL
+// Server, it turns text inserted into a datetime column into a date.
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
@@ -39,6 +39,10 @@ CREATE TEMP VIEW sysindexkeys AS
 		private static readonly Regex Top = new Regex(@"^\s*select\s+top\s+(\d+)\s+(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 		private static readonly Regex IfExists = new Regex(@"^\s*if\s*\(\s*exists\s*(\(.*\))\s*\)\s*select\s+(\w+)\s*;\s*else\s+select\s+(\w+)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 		private static readonly Regex Clustered = new Regex(@"\bcreate\s+clustered\s+index\b", RegexOptions.IgnoreCase);
+		/// <summary>
+		/// A quoted string, left as it is, or a 0x binary literal, which becomes SQLite's X'..'.
+		/// </summary>
+		private static readonly Regex BinaryLiteral = new Regex(@"'(?:[^']|'')*'|\b0x([0-9A-Fa-f]*)");
 		private static readonly Regex CreateTable = new Regex(@"^\s*create\s+table\s+(\w+)", RegexOptions.IgnoreCase);
 
 		public SqlServerDatabase(string connectionString) : base(connectionString)
@@ -62,6 +66,7 @@ CREATE TEMP VIEW sysindexkeys AS
 		{
 			string sql = Top.Replace(commandText, "select $2 LIMIT $1");
 			sql = IfExists.Replace(sql, "select case when exists $1 then $2 else $3 end");
+			sql = BinaryLiteral.Replace(sql, literal => literal.Groups[1].Success ? "X'" + literal.Groups[1].Value + "'" : literal.Value);
 			return Clustered.Replace(sql, "CREATE INDEX");
 		}
 

@@ -139,6 +139,31 @@ namespace DataExchanger.Tests
 		}
 
 		[Fact]
+		public void AFailedInsertOnASqlServerTargetLeavesOutThatRowAndTheCopyGoesOn()
+		{
+			Execute(SqlServer, "CREATE TABLE EMP (EMPNO float, ENAME varchar(10), HIREDATE datetime NOT NULL)");
+			Execute(Oracle, "INSERT INTO EMP VALUES (7839, 'KING', NULL)");
+
+			Exchange exchange = Copy(false, "EMP", deleteOldTable: false);
+
+			Assert.Equal("7369 / 7499", Rows(SqlServer, "SELECT EMPNO FROM EMP"));
+			Assert.Contains("导入数据出错[EMP]", exchange.Logs);
+			Assert.DoesNotContain("转入用存储过程的形式导入数据", exchange.Logs);
+			Assert.Contains("成功向表[EMP]插入[2]条记录。", exchange.Logs);
+			Assert.Equal(1, stops);
+		}
+
+		[Fact]
+		public void BinaryDataReachesASqlServerTargetAsItsBytes()
+		{
+			Execute(Oracle, "CREATE TABLE DOCS (ID NUMBER, BODY BLOB); INSERT INTO DOCS VALUES (1, X'00FF41')");
+
+			Copy(false, "DOCS");
+
+			Assert.Equal("1,00FF41", Rows(SqlServer, "SELECT ID, hex(BODY) FROM DOCS"));
+		}
+
+		[Fact]
 		public void AFailedOracleInsertSwitchesTheTableToTheStoredProcedure()
 		{
 			Execute(Oracle, "CREATE TABLE CUSTOMERS (ID NUMBER, NAME VARCHAR2(50), CITY NVARCHAR2(40) NOT NULL, JOINED DATE)");

@@ -157,13 +157,12 @@ namespace DataExchanger
 			OnStart(this,EventArgs.Empty);
 
 			beginTime=DateTime.Now;
+			nowNum = 0;
 
 			int tableNum = tables.Length;
 			for(int i=0;i < tableNum;i++)
 			{
 				checkTable(tables[i]);
-				// nowNum is never reset, so a second run keeps counting up from where the first
-				// one stopped.
 				nowNum ++;
 				// A MaxLine of 0 copies no rows but still creates the table and checks its
 				// indexes; -1 copies every row.
@@ -204,8 +203,9 @@ namespace DataExchanger
 							return;
 						}
 
-						// After the first failed insert, every later row of this table goes
-						// through the stored procedure and plain inserts are no longer tried.
+						// After the first failed insert into an Oracle target, every later row of
+						// this table goes through the stored procedure and plain inserts are no
+						// longer tried. A row that fails on either path is not counted.
 						if(!isCheckStore)
 						{
 							try
@@ -215,7 +215,12 @@ namespace DataExchanger
 							catch(Exception e)
 							{
 								logs.Append(logError);
-								logs.AppendFormat("导入数据出错[{0}]：{1}  转入用存储过程的形式导入数据",tables[i],e.Message);
+								logs.AppendFormat("导入数据出错[{0}]：{1}",tables[i],e.Message);
+								// Only an Oracle target has the stored procedure; on any other the
+								// row is left out and the next one is tried with an insert again.
+								if(db2.DataType != DatabaseType.Oracle)
+									continue;
+								logs.Append("  转入用存储过程的形式导入数据");
 								//如果错误进入存储过程形式的导入数据
 								//而且以后不再试图用insert语句的形式
 								//在存储过程中存在错误处理
@@ -228,12 +233,13 @@ namespace DataExchanger
 								db2.DB.ClearParameterCache();
 								isCheckStore = true;
 								//每一步要进行子过程调用
-								insertStoreBuilderRun(dr,schemaTable);
+								if(!insertStoreBuilderRun(dr,schemaTable))
+									continue;
 
 							}
 						}
-						else
-							insertStoreBuilderRun(dr,schemaTable);
+						else if(!insertStoreBuilderRun(dr,schemaTable))
+							continue;
 
 						num ++;
 
@@ -334,9 +340,10 @@ namespace DataExchanger
 
 		/// <summary>
 		/// Passes the row to the procedure by position, so the values must follow the schema's
-		/// column order, which also sets the procedure's parameter order.
+		/// column order, which also sets the procedure's parameter order. Returns false when the
+		/// procedure failed for the row.
 		/// </summary>
-		private void insertStoreBuilderRun(IDataReader dr,DataTable schemaTable)
+		private bool insertStoreBuilderRun(IDataReader dr,DataTable schemaTable)
 		{
 
 			int fieldsNum = schemaTable.Rows.Count;
@@ -368,7 +375,9 @@ namespace DataExchanger
 						// values[0] holds the first column of the row, which is logged to point
 						// out which row failed.
 						logs.AppendFormat("通过存储过程转换错误一条语句：{0} \r\nINFO：{1}",e.Message,values[0].ToString());
+						return false;
 					}
+					return true;
 
 		}
 		/// <summary>
@@ -446,6 +455,9 @@ END BRIDEVEL_CYVOLIO_CONVERT;
 						return "'" + inValue.ToString().Replace("'","''") + "'";
 				}
 			}
+			else if(type == "System.Byte[]")
+				// Binary data goes to SQL Server as a 0x hexadecimal literal.
+				return "0x" + BitConverter.ToString((byte[])inValue).Replace("-","");
 			else
 				return "'" + inValue.ToString().Replace("'","''") + "'"; 
 		}
@@ -596,7 +608,7 @@ END BRIDEVEL_CYVOLIO_CONVERT;
 
 					// On SQL Server an indid of 1 marks the clustered index. For an Oracle source,
 					// indid holds the index name, so this test never matches.
-					if(dr["indid"].Equals(1) && db2.DataType == DatabaseType.SqlServer)
+					if(dr["indid"].ToString().Equals("1") && db2.DataType == DatabaseType.SqlServer)
 						createIndex.Append("CLUSTERED ");
 					
 					createIndex.Append("INDEX ");
