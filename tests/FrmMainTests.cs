@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -22,9 +23,19 @@ namespace DataExchanger.Tests
 			return (T)typeof(FrmMain).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 		}
 
-		private void Handle(string handler)
+		private void Handle(string handler, EventArgs args = null)
 		{
-			typeof(FrmMain).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
+			typeof(FrmMain).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, args ?? EventArgs.Empty });
+		}
+
+		/// <summary>
+		/// What a key press gives the list: the press itself, which toggles the selected item's
+		/// check, then the key's release.
+		/// </summary>
+		private static void PressSpace(CheckedListBox list)
+		{
+			typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { new KeyPressEventArgs(' ') });
+			typeof(Control).GetMethod("OnKeyUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { new KeyEventArgs(Keys.Space) });
 		}
 
 		[Fact]
@@ -66,6 +77,35 @@ namespace DataExchanger.Tests
 			Assert.Empty(left.CheckedItems);
 			Assert.False(Control<Button>("btnToRight").Enabled);
 			Assert.True(Control<Button>("btnToLeft").Enabled);
+		}
+
+		[Fact]
+		public void TheSpaceKeyRecomputesTheDirectionButtons()
+		{
+			Handle("btnBound_Click");
+			CheckedListBox right = Control<CheckedListBox>("listRightTables");
+			right.SelectedIndex = 0;
+
+			PressSpace(right);
+			Assert.Equal(1, right.CheckedItems.Count);
+			Assert.True(Control<Button>("btnToLeft").Enabled);
+		}
+
+		[Fact]
+		public void ACopyStillRunningTouchesNothingOfAClosedWindow()
+		{
+			form.Show();
+			form.Close();
+			Exception error = null;
+			Thread worker = new Thread(delegate()
+			{
+				try { Handle("ex_OnInserted", new ExchangeEventArgs(1)); }
+				catch (Exception e) { error = e; }
+			});
+			worker.Start();
+			worker.Join();
+
+			Assert.Null(error);
 		}
 	}
 

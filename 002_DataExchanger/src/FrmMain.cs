@@ -167,6 +167,7 @@ namespace DataExchanger
 			this.listLeftTables.Size = new System.Drawing.Size(288, 276);
 			this.listLeftTables.TabIndex = 1;
 			this.listLeftTables.DoubleClick += new System.EventHandler(this.listLeftTables_SelectedIndexChanged);
+			this.listLeftTables.KeyUp += new System.Windows.Forms.KeyEventHandler(this.listLeftTables_SelectedIndexChanged);
 			this.listLeftTables.SelectedIndexChanged += new System.EventHandler(this.listLeftTables_SelectedIndexChanged);
 			// 
 			// gropRight
@@ -223,6 +224,7 @@ namespace DataExchanger
 			this.listRightTables.Size = new System.Drawing.Size(288, 276);
 			this.listRightTables.TabIndex = 1;
 			this.listRightTables.DoubleClick += new System.EventHandler(this.listRightTables_SelectedIndexChanged);
+			this.listRightTables.KeyUp += new System.Windows.Forms.KeyEventHandler(this.listRightTables_SelectedIndexChanged);
 			this.listRightTables.SelectedIndexChanged += new System.EventHandler(this.listRightTables_SelectedIndexChanged);
 			// 
 			// btnToRight
@@ -506,9 +508,11 @@ namespace DataExchanger
 			{
 				DataBind();
 				// Clearing both select-all boxes runs their handlers, which uncheck every item in
-				// the freshly loaded lists and recompute the direction buttons.
+				// the freshly loaded lists; a box that was already clear runs nothing, so the
+				// direction buttons are recomputed here too.
 				this.chkLeftAll.Checked = false;
 				this.chkRightAll.Checked = false;
+				ListChanged();
 				this.btnScriptLeft.Enabled = true;
 				this.btnScriptRight.Enabled = true;
 			}
@@ -525,10 +529,11 @@ namespace DataExchanger
 			
 			btnToLeft.Enabled = false;
 			btnToRight.Enabled = false;
-			// The copy runs on a plain worker thread so the form keeps pumping messages. Both
-			// direction buttons are disabled first, so a second copy cannot start on the same
-			// Exchange.
+			// The copy runs on a background worker thread so the form keeps pumping messages and
+			// closing the window ends the program. Both direction buttons are disabled first, so
+			// a second copy cannot start on the same Exchange.
 			Thread th = new Thread(new ThreadStart(Left2Right));
+			th.IsBackground = true;
 			th.Start();
 		}
 
@@ -540,6 +545,7 @@ namespace DataExchanger
 			btnToRight.Enabled = false;
 			btnToLeft.Enabled = false;
 			Thread th = new Thread(new ThreadStart(Right2Left));
+			th.IsBackground = true;
 			th.Start();
 		}
 		#region 数据交换及各种操作
@@ -627,10 +633,12 @@ namespace DataExchanger
 		#region 事件处理函数
 		/// <summary>
 		/// The copy raises its events on the worker thread; each handler runs itself again on the
-		/// window's thread, since the controls may only be touched there.
+		/// window's thread, since the controls may only be touched there. Once the window is
+		/// closed, a copy still running touches nothing of it.
 		/// </summary>
 		private void ex_OnStart(object sender, System.EventArgs e)
 		{
+			if (!IsHandleCreated) return;
 			if (InvokeRequired) { Invoke(new EventHandler(ex_OnStart), sender, e); return; }
 			this.btnStop.Enabled = true;
 			this.btnBound.Enabled = false;
@@ -638,16 +646,19 @@ namespace DataExchanger
 
 		private void ex_OnInserted(object sender, ExchangeEventArgs e)
 		{
+			if (!IsHandleCreated) return;
 			if (InvokeRequired) { Invoke(new ExchangeEventHandler(ex_OnInserted), sender, e); return; }
 			statNum.Text = e.Num.ToString();
 		}
 
 		private void ex_OnStop(object sender, System.EventArgs e)
 		{
+			if (!IsHandleCreated) return;
 			if (InvokeRequired) { Invoke(new EventHandler(ex_OnStop), sender, e); return; }
 			timLog.Enabled = false;
 			this.btnStop.Enabled = false;
 			this.btnBound.Enabled = true;
+			ListChanged();
 			// Calls the tick handler directly after the timer is disabled, so log lines written
 			// after the last tick still reach the screen before the completion box.
 			this.timLog_Tick(null,e);
@@ -735,8 +746,8 @@ namespace DataExchanger
 		}
 
 		/// <summary>
-		/// Also wired to DoubleClick, so the button state is rechecked after any change to an
-		/// item's check state.
+		/// Also wired to DoubleClick and KeyUp (the space key checks an item without changing the
+		/// selection), so the button state is rechecked after any change to an item's check state.
 		/// </summary>
 		private void listLeftTables_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
