@@ -48,5 +48,26 @@ namespace DataExchange.Tests
 
 			Assert.Equal("7369,SMITH,1980-12-17 00:00:00 / 7499,O|CNEIL|^X,1981-02-20 10:15:00", Rows(SqlServer, "SELECT * FROM EMP"));
 		}
+
+		[Fact]
+		public void ASqlServerTargetGetsBinaryDataAsBytesAndAFailedInsertLeavesOutOnlyThatRow()
+		{
+			Execute(Oracle, "CREATE TABLE DOCS (ID NUMBER, BODY BLOB); INSERT INTO DOCS VALUES (1, X'00FF41'), (NULL, X'01'), (3, X'02')");
+			Execute(SqlServer, "CREATE TABLE DOCS (ID float NOT NULL, BODY image)");
+			int stopped = 0;
+			Exchange exchange = new Exchange();
+			exchange.RightTables = new string[] { "DOCS" };
+			exchange.MaxLine = -1;
+			exchange.OnStart += delegate { };
+			exchange.OnInserted += delegate { };
+			exchange.OnStop += delegate { stopped++; };
+
+			exchange.RightToLeft();
+
+			Assert.Equal("1,00FF41 / 3,02", Rows(SqlServer, "SELECT ID, hex(BODY) FROM DOCS"));
+			Assert.Contains("导入数据出错[DOCS]", exchange.Logs);
+			Assert.Contains("成功向表[DOCS]插入[2]条记录。", exchange.Logs);
+			Assert.Equal(1, stopped);
+		}
 	}
 }

@@ -238,6 +238,7 @@ namespace DataExchange
 		{
 			OnStart(this,EventArgs.Empty);
 			beginTime=DateTime.Now;
+			nowNum=0;
 
 			int num=tables.Length ;
 			for(int i=0;i<num;i++)
@@ -281,19 +282,24 @@ namespace DataExchange
 								catch(Exception e)
 								{
 									logs.Append(logError);
-									logs.AppendFormat("导入数据出错[{0}]：{1}  转入用存储过程的形式导入数据",tables[i],e.Message);
+									logs.AppendFormat("导入数据出错[{0}]：{1}",tables[i],e.Message);
+									//只有oracle有存储过程,其他数据库跳过这一行,下一行仍用insert语句
+									if(db2.DataType != DatabaseType.Oracle)
+										continue;
+									logs.Append("  转入用存储过程的形式导入数据");
 
 									db2.DB.ExecuteNonQuery(CommandType.Text,BuildStore(schmeTable));
 									CheckStore();
 									db2.DB.ClearParameterCache();
 
 									isFind=true;
-									insertStoreBuilderRun(dr,schmeTable);
+									if(!insertStoreBuilderRun(dr,schmeTable))
+										continue;
 								}
 							}
-							else
+							else if(!insertStoreBuilderRun(dr,schmeTable))
 							{
-								insertStoreBuilderRun(dr,schmeTable);
+								continue;
 							}
 							rowCount++;
 
@@ -369,8 +375,8 @@ namespace DataExchange
 			return cmd;
 		}
 
-		//用存储过程的方式插入
-		private void insertStoreBuilderRun(IDataReader dr ,DataTable schemaTable)
+		//用存储过程的方式插入,失败时返回false,这一行不计数
+		private bool insertStoreBuilderRun(IDataReader dr ,DataTable schemaTable)
 		{
 			int num=schemaTable.Rows.Count;
 
@@ -399,7 +405,9 @@ namespace DataExchange
                 
 				logs.Append(logError);
 				logs.AppendFormat("通过存储过程转换错误一条语句：{0} \r\nINFO：{1}",e.Message,parms[0].ToString());
+				return false;
 			}
+			return true;
 		}
 
 		private string BuildStore(DataTable schemaTable)
@@ -468,6 +476,10 @@ END BRIDEVEL_CYVOLIO_CONVERT;
 			else
 			{
                 string value;
+
+                //二进制数据用0x十六进制常量
+                if (type == "System.Byte[]")
+                    return "0x" + BitConverter.ToString((byte[])inValue).Replace("-", "");
 
                 //尝试转换为 mssql server datetime类型，兼容oracle导入数据表
                 if (type == "System.DateTime" && this.db1.DataType == DatabaseType.Oracle)
@@ -610,7 +622,7 @@ END BRIDEVEL_CYVOLIO_CONVERT;
 					al.Add(dr["indid"]);
 					sb=new StringBuilder();
 					sb.Append("CREATE ");
-				    if(dr["indid"].Equals(1) && db2.DataType == DatabaseType.SqlServer)
+				    if(dr["indid"].ToString().Equals("1") && db2.DataType == DatabaseType.SqlServer)
 						sb.Append("CLUSTERED ");
 				    sb.Append("INDEX ");
 					string indexName=dr["IndexName"].ToString();
