@@ -159,7 +159,6 @@ namespace DataExchanger
 			beginTime=DateTime.Now;
 			nowNum = 0;
 
-			int tableNum = tables.Length;
 			for(int i=0;i < tableNum;i++)
 			{
 				checkTable(tables[i]);
@@ -321,7 +320,7 @@ namespace DataExchanger
 			for(int i=0;i<fieldsNum;i++)
 			{
 
-				columnsName.Append((string)schemaTable.Rows[i]["ColumnName"]);
+				columnsName.Append(schemaTable.Rows[i]["ColumnName"]);
 				columnsName.Append(',');
 
 				values.Append(switchDbType(schemaTable.Rows[i]["DataType"].ToString(),dr[i]));
@@ -330,9 +329,8 @@ namespace DataExchanger
 			}
 			//删除末尾的逗号
 			string sql = string.Format("insert into {0} ({1}) values ({2})",schemaTable.TableName,columnsName.ToString(0,columnsName.Length-1),values.ToString(0,values.Length-1));
-			DBCommandWrapper dcw = db2.DB.GetSqlStringCommandWrapper(sql);
 
-			return dcw;
+			return db2.DB.GetSqlStringCommandWrapper(sql);
 		}
 		#endregion
 
@@ -412,9 +410,9 @@ END BRIDEVEL_CYVOLIO_CONVERT;
 			int fieldsNum = schemaTable.Rows.Count;
 			for(int i=0;i<fieldsNum;i++)
 			{		
-				parameters.AppendFormat("{0} IN {1}.{0}%TYPE , \n",(string)schemaTable.Rows[i]["ColumnName"],schemaTable.TableName);
-				columnsName.AppendFormat("{0}, ",(string)schemaTable.Rows[i]["ColumnName"]);
-				arguments.AppendFormat("BRIDEVEL_CYVOLIO_CONVERT.{0}, ",(string)schemaTable.Rows[i]["ColumnName"]);
+				parameters.AppendFormat("{0} IN {1}.{0}%TYPE , \n",schemaTable.Rows[i]["ColumnName"],schemaTable.TableName);
+				columnsName.AppendFormat("{0}, ",schemaTable.Rows[i]["ColumnName"]);
+				arguments.AppendFormat("BRIDEVEL_CYVOLIO_CONVERT.{0}, ",schemaTable.Rows[i]["ColumnName"]);
 			}
 			insertFormat=string.Format(insertFormat,columnsName.ToString(0,columnsName.Length-2),arguments.ToString(0,arguments.Length-2));
 			// The cuts remove the trailing " , \n" (3 chars) and ", " (2 chars).
@@ -542,7 +540,7 @@ END BRIDEVEL_CYVOLIO_CONVERT;
 						dbLength="";
 					}
 
-				createTableTsql.AppendFormat("\r\n\t{0} {1} {2} {3} ,",(string)dr[0],dbType,dbLength,tmp.GetIsNullString(dr[3].ToString()));
+				createTableTsql.AppendFormat("\r\n\t{0} {1} {2} {3} ,",dr[0],dbType,dbLength,tmp.GetIsNullString(dr[3].ToString()));
 				
 			}
 			// Removes the trailing comma after the last column.

@@ -359,7 +359,6 @@ namespace DataExchange
 			StringBuilder sb=new StringBuilder();
 			StringBuilder sbValue=new StringBuilder();
 			int columnNum=dr.FieldCount;
-			string[] rowValue=new string[columnNum];
 			for(int i=0;i<columnNum;i++)
 			{
 				sb.Append(schemaTable.Rows[i]["ColumnName"]);
@@ -371,8 +370,7 @@ namespace DataExchange
 			string str=string.Format("insert into {0} ({1}) values ({2})",schemaTable.TableName,sb.ToString(0,sb.Length-1),sbValue.ToString(0,sbValue.Length-1));
 
 
-			DBCommandWrapper cmd=db2.DB.GetSqlStringCommandWrapper(str);
-			return cmd;
+			return db2.DB.GetSqlStringCommandWrapper(str);
 		}
 
 		//用存储过程的方式插入,失败时返回false,这一行不计数
@@ -563,7 +561,7 @@ END BRIDEVEL_CYVOLIO_CONVERT;
                     tmpGetLengthString = "";
                 }
 
-                sb.AppendFormat("\r\n\t{0} {1} {2} {3} ,", (string)dr[0], tmpDefalt, tmpGetLengthString, tmpType.GetIsNullString(dr[3].ToString()));
+                sb.AppendFormat("\r\n\t{0} {1} {2} {3} ,", dr[0], tmpDefalt, tmpGetLengthString, tmpType.GetIsNullString(dr[3].ToString()));
 			}
 			sb.Remove(sb.Length-1,1);
 			sb.Append("\r\n)");
