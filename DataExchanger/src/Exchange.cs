@@ -385,7 +385,7 @@ namespace DataExchanger
 		private string BuildStore(DataTable schemaTable)
 		{
 
-			string temp = @"CREATE OR REPLACE  PROCEDURE BRIDEVEL_CYVOLIO_CONVERT
+			string template = @"CREATE OR REPLACE  PROCEDURE BRIDEVEL_CYVOLIO_CONVERT
 (
 {0}
 )
@@ -416,11 +416,11 @@ END BRIDEVEL_CYVOLIO_CONVERT;
 			}
 			insertFormat=string.Format(insertFormat,columnsName.ToString(0,columnsName.Length-2),arguments.ToString(0,arguments.Length-2));
 			// The cuts remove the trailing " , \n" (3 chars) and ", " (2 chars).
-			temp = string.Format(temp,parameters.ToString(0,parameters.Length-3),insertFormat);
+			template = string.Format(template,parameters.ToString(0,parameters.Length-3),insertFormat);
 			
 			// Carriage returns are stripped because the verbatim text has CRLF line ends and
 			// Oracle's stored procedure source is kept with LF.
-			return temp.Replace("\r","");
+			return template.Replace("\r","");
 		}
 
 
@@ -507,30 +507,30 @@ END BRIDEVEL_CYVOLIO_CONVERT;
 		/// <param name="tableName"></param>
 		private void createTable(string tableName)
 		{
-			IColumnTypeCollection columntypes;
+			IColumnTypeCollection columnTypes;
 			if(db1.DataType == DatabaseType.SqlServer)
-				columntypes = settings.T2PLTypes;
+				columnTypes = settings.T2PLTypes;
 			else
-				columntypes = settings.PL2TTypes;
+				columnTypes = settings.PL2TTypes;
 
 
 			DataSet ds = db1.DB.ExecuteDataSet(CommandType.Text,string.Format(db1.SqlGetColumn,tableName));
 
 			StringBuilder createTableTsql = new StringBuilder();
 			createTableTsql.AppendFormat("CREATE TABLE {0}\r\n(",tableName);
-			ColumnType tmp;
+			ColumnType columnType;
 			string dbType="" ;
 			string dbLength="";
 			foreach(DataRow dr in ds.Tables[0].Rows)
 			{
 				// dr[1] is the source type name; a type with no mapping falls back to the varchar
 				// or varchar2 entry.
-				tmp = columntypes[(string)dr[1]];
+				columnType = columnTypes[(string)dr[1]];
 				// Setting DataType picks which side of the mapping Defalult returns: the target's
 				// type name.
-				tmp.DataType = db2.DataType;
-				dbType = tmp.Defalult;
-				dbLength = tmp.GetLengthString(dr[2].ToString());
+				columnType.DataType = db2.DataType;
+				dbType = columnType.Defalult;
+				dbLength = columnType.GetLengthString(dr[2].ToString());
 				// A VARCHAR2 wider than 4000 becomes a CLOB with no length, since 4000 is the most
 				// VARCHAR2 allows.
 				if(dbType.ToUpper().Equals("VARCHAR2"))
@@ -540,7 +540,7 @@ END BRIDEVEL_CYVOLIO_CONVERT;
 						dbLength="";
 					}
 
-				createTableTsql.AppendFormat("\r\n\t{0} {1} {2} {3} ,",dr[0],dbType,dbLength,tmp.GetIsNullString(dr[3].ToString()));
+				createTableTsql.AppendFormat("\r\n\t{0} {1} {2} {3} ,",dr[0],dbType,dbLength,columnType.GetIsNullString(dr[3].ToString()));
 				
 			}
 			// Removes the trailing comma after the last column.

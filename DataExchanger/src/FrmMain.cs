@@ -460,30 +460,30 @@ namespace DataExchanger
 			DataSet leftset ;
 			DataSet rightset ;
 
-			string sqlText = string.Empty;
-			string sqlText1 = string.Empty;
+			string leftSqlText = string.Empty;
+			string rightSqlText = string.Empty;
 
 			// The table list query is chosen by the runtime connection type name. A SqlConnection
 			// reads user tables from sysobjects, and any other provider is assumed to expose an
 			// obj catalog.
 			if( leftdb.GetConnection().GetType().ToString() == "System.Data.SqlClient.SqlConnection")
-				sqlText = "select [name] from sysobjects where type='U' order by [name]";
+				leftSqlText = "select [name] from sysobjects where type='U' order by [name]";
 			else
-				sqlText = "select OBJECT_NAME from obj where OBJECT_TYPE = 'TABLE' order by OBJECT_NAME";
+				leftSqlText = "select OBJECT_NAME from obj where OBJECT_TYPE = 'TABLE' order by OBJECT_NAME";
 
 
 			if( rightdb.GetConnection().GetType().ToString() == "System.Data.SqlClient.SqlConnection")
-				sqlText1 = "select [name] from sysobjects where type='U' order by [name]";
+				rightSqlText = "select [name] from sysobjects where type='U' order by [name]";
 			else
-				sqlText1 = "select OBJECT_NAME from obj where OBJECT_TYPE = 'TABLE' order by OBJECT_NAME";
+				rightSqlText = "select OBJECT_NAME from obj where OBJECT_TYPE = 'TABLE' order by OBJECT_NAME";
 
 			// A query failure is reported here and returns early, so the lists stay cleared.
 			// Failures while creating the Database or connection are not caught here and reach
 			// btnBound_Click instead.
 			try
 			{
-				leftset = leftdb.ExecuteDataSet(CommandType.Text,sqlText);
-                rightset = rightdb.ExecuteDataSet(CommandType.Text,sqlText1);
+				leftset = leftdb.ExecuteDataSet(CommandType.Text,leftSqlText);
+                rightset = rightdb.ExecuteDataSet(CommandType.Text,rightSqlText);
 			}
 			catch(Exception ex)
 			{

@@ -1,13 +1,10 @@
 namespace DataExchanger
 {
     /// <summary>
-    /// Document kinds; the opening text describes two, criminal and administrative.
+    /// Document kinds: XingShi is criminal, XingZheng administrative.
     /// </summary>
     public enum WenShuType
     {
-        /// <summary>
-        /// Implicitly 0, the first member.
-        /// </summary>
         XingShi,
         XingZheng
     }

@@ -260,8 +260,8 @@ namespace DataExchange
 					using(IDataReader dr=db1.DB.ExecuteReader(CommandType.Text,selectcmd))
 					{
 						bool isFind =false;
-						DataTable schmeTable = dr.GetSchemaTable();
-						schmeTable.TableName = tables[i] ;
+						DataTable schemaTable = dr.GetSchemaTable();
+						schemaTable.TableName = tables[i] ;
 						int rowCount = 0;
 						while(dr.Read())
 						{
@@ -277,7 +277,7 @@ namespace DataExchange
 							{
 								try
 								{
-									db2.DB.ExecuteNonQuery(insertSQLBuilder(dr,schmeTable));
+									db2.DB.ExecuteNonQuery(insertSQLBuilder(dr,schemaTable));
 								}
 								catch(Exception e)
 								{
@@ -288,16 +288,16 @@ namespace DataExchange
 										continue;
 									logs.Append("  转入用存储过程的形式导入数据");
 
-									db2.DB.ExecuteNonQuery(CommandType.Text,BuildStore(schmeTable));
+									db2.DB.ExecuteNonQuery(CommandType.Text,BuildStore(schemaTable));
 									CheckStore();
 									db2.DB.ClearParameterCache();
 
 									isFind=true;
-									if(!insertStoreBuilderRun(dr,schmeTable))
+									if(!insertStoreBuilderRun(dr,schemaTable))
 										continue;
 								}
 							}
-							else if(!insertStoreBuilderRun(dr,schmeTable))
+							else if(!insertStoreBuilderRun(dr,schemaTable))
 							{
 								continue;
 							}
@@ -316,7 +316,7 @@ namespace DataExchange
 						if(rowCount!=0)
 						{
 							logs.Append(logSplit);
-							logs.AppendFormat("成功向表[{0}]插入[{1}]条记录。",schmeTable.TableName,rowCount.ToString());
+							logs.AppendFormat("成功向表[{0}]插入[{1}]条记录。",schemaTable.TableName,rowCount.ToString());
 						}
 					}
 				}
