@@ -7,7 +7,7 @@ using Xunit;
 namespace DataExchanger.Tests
 {
 	/// <summary>
-	/// The window's start, connect and choose-tables jobs, through its own handlers. Paths that
+	/// The window's start, connect and choose-tables steps, through its own handlers. Paths that
 	/// end in a message box are left to the engine's tests.
 	/// </summary>
 	public class FrmMainTests : StandInDatabases
